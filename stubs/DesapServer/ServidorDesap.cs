@@ -18,7 +18,7 @@ namespace DesapServer
         public static ServiceHost Abrir(int puerto)
         {
             ServiceHost host = new ServiceHost(typeof(ServidorDesap));
-            KactusDiscovery.TiposConocidos.Aplicar(host.AddServiceEndpoint(typeof(IDesapWcf), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:" + puerto + "/KNmDesap").Contract);
+            KactusDiscovery.TiposConocidos.Aplicar(host.AddServiceEndpoint(typeof(IDesapWcf), new NetTcpBinding(SecurityMode.Transport), "net.tcp://localhost:" + puerto + "/KNmDesap").Contract);
             host.Open();
             return host;
         }

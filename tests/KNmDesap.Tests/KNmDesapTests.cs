@@ -81,12 +81,15 @@ namespace KNmDesapBD.Tests
             int retorno;
             object datosOut;
             string error;
-            Conectar("usuario", out retorno, out datosOut, out error);
+            KNmDesap desap = Conectar("usuario", out retorno, out datosOut, out error);
             Assert.Equal(0, retorno);
             Assert.Equal(new object[] { "usuario", "PRG" }, datosOut);
             Conectar("", out retorno, out datosOut, out error);
             Assert.Equal(1, retorno);
             Assert.Equal("Usuario vacio: ingreso rechazado", error);
+            // Sin conexion con el servidor el ingreso no puede darse por bueno
+            servidor.Reiniciar();
+            Assert.Equal(1, desap.ProgramLogin(new object[] { "usuario", "PRG" }, out datosOut, out error));
         }
 
         [Fact]

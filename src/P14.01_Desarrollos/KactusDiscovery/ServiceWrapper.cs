@@ -8,7 +8,7 @@ namespace KactusDiscovery
     {
         public ServiceWrapper(String valueA, String valueB)
         {
-            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
+            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.Transport),
                 new EndpointAddress("net.tcp://" + valueA + "/" + valueB));
             TiposConocidos.Aplicar(factory.Endpoint.Contract);
             Channel = factory.CreateChannel();
