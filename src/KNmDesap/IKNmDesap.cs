@@ -7,7 +7,7 @@ namespace KNmDesapBD
     [Guid("DEA85B79-F004-4D2A-8C42-2B7B39CA03CA")]
     public interface IKNmDesap
     {
-        void Set_Appserver(String valueA, String valueB);
+        void Set_Appserver(String servidor, String servicio);
 
         Int32 ProgramLogin(Object p_data_in, out Object p_data_out, out string p_txtError);
         Int32 Generic(Object pDataIN, out Object pDataOUT);

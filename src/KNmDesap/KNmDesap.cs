@@ -24,12 +24,12 @@ namespace KNmDesapBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_servidor;
+        private string g_servicio;
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_servicio);
             //Se ejecuta el login del programa otra vez
             int retorno = this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror);
             if (retorno == 1)
@@ -38,11 +38,11 @@ namespace KNmDesapBD
             }
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string servidor, string servicio)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            com = new KactusDiscovery.ServiceWrapper<IDesapWcf>(valueA, valueB).Channel;
+            g_servidor = servidor;
+            g_servicio = servicio;
+            com = new KactusDiscovery.ServiceWrapper<IDesapWcf>(servidor, servicio).Channel;
         }
 
         #region IAppServer Members
