@@ -23,7 +23,7 @@ namespace KNmDesapBD
 
         private object g_data_in;
         private object g_data_out;
-        private string g_Txterror;
+        private string g_txtError;
         private string g_servidor;
         private string g_servicio;
 
@@ -31,10 +31,10 @@ namespace KNmDesapBD
         {
             Set_Appserver(g_servidor, g_servicio);
             //Se ejecuta el login del programa otra vez
-            int retorno = this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror);
+            int retorno = this.ProgramLogin(g_data_in, out g_data_out, out g_txtError);
             if (retorno == 1)
             {
-                throw new COMException(g_Txterror);
+                throw new COMException(g_txtError);
             }
         }
 
@@ -433,8 +433,7 @@ namespace KNmDesapBD
             try
             {
                 object[] data = (object[])pDataIN;
-                int res = com.GenerarRMT(data);
-                return res;
+                return com.GenerarRMT(data);
             }
             catch (FaultException ex)
             {
